@@ -1,7 +1,8 @@
 // Stand-in for the Kactus application server, which can't be had: hosts the contract IKNmRCoEnWCF
 // (linked from the proxy's Reference.cs) at net.tcp://localhost:PORT/KNmRCoEnWCF, one instance per
 // session. Its answers come from what each call is given or what earlier calls stored.
-// Run with Mono: mono KactusAppServer.exe PORT
+// Run with Mono: mono KactusAppServer.exe PORT [DEMORA_MS]; with DEMORA_MS each call but the login
+// takes that many milliseconds longer, as a slow server does.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,6 +22,7 @@ namespace KactusAppServer
         #region Variables
         static readonly Dictionary<string, List<byte[]>> g_registros = new Dictionary<string, List<byte[]>>();
         static readonly Dictionary<string, string> g_comandos = new Dictionary<string, string>();
+        static int g_demora;
 
         string g_usuario;
         string g_empresa = "";
@@ -29,6 +31,7 @@ namespace KactusAppServer
         static void Main(string[] args)
         {
             ServiceHost lvarHost = new ServiceHost(typeof(KactusAppServer), new Uri("net.tcp://localhost:" + args[0] + "/KNmRCoEnWCF"));
+            g_demora = args.Length > 1 ? int.Parse(args[1]) : 0;
             lvarHost.AddServiceEndpoint(typeof(IKNmRCoEnWCF), new NetTcpBinding(SecurityMode.None), "");
             lvarHost.Description.Behaviors.Add(new KactusAppServer());
             lvarHost.Open();
@@ -39,6 +42,7 @@ namespace KactusAppServer
         void Registrar(string pStOperacion, object pEntrada)
         {
             Console.WriteLine(pStOperacion + " " + pEntrada);
+            Thread.Sleep(g_demora);
             if (g_usuario == null)
                 throw new FaultException("La sesion no ha sido iniciada");
         }

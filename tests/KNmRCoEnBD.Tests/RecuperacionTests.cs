@@ -1,5 +1,9 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
+using System.Text;
+using System.Threading;
 using Xunit;
 
 namespace KNmRCoEnBD.Tests
@@ -31,6 +35,33 @@ namespace KNmRCoEnBD.Tests
             lvarServidor.Iniciar();
             COMException lvarEx = Assert.Throws<COMException>(() => lvarServer.BuscarFechaServidor());
             Assert.Contains("El tiempo de inactividad ha sido superado", lvarEx.Message);
+        }
+
+        // The server takes 2 s for each call and the client waits 1 s: the write is done, but its answer comes late.
+        // Mono takes no new connection while it still works on a call whose client went away, hence the pause.
+        [Fact]
+        public void EscrituraVencida_NoSeEnviaDosVeces()
+        {
+            using ServidorKactus lvarServidor = new ServidorKactus();
+            lvarServidor.Detener();
+            lvarServidor.Iniciar(2000);
+            KNmRCoEn lvarServer = lvarServidor.Conectar("ana");
+            object lvarOwner = "";
+            AcortarEspera(lvarServer);
+            Assert.Throws<COMException>(() => lvarServer.AS_ApplyUpdates("dspLento", Encoding.ASCII.GetBytes("R1"), 0, out int lvarErrores, ref lvarOwner));
+            Thread.Sleep(2000);
+            object lvarParams = DBNull.Value;
+            lvarServer.AS_GetRecords("dspLento", -1, out int lvarRegistros, 0, "", ref lvarParams, ref lvarOwner);
+            Assert.Equal(1, lvarRegistros);
+
+            AcortarEspera(lvarServer);
+            Assert.Throws<COMException>(() => lvarServer.EjecutarSQL(new object[] { "UPDATE T SET A = A + 1" }, out object lvarOut, out string lvarError));
+        }
+
+        static void AcortarEspera(KNmRCoEn pServer)
+        {
+            object lvarCanal = typeof(KNmRCoEn).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pServer);
+            ((IContextChannel)lvarCanal).OperationTimeout = TimeSpan.FromSeconds(1);
         }
 
         [Fact]

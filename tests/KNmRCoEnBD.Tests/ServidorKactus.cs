@@ -25,13 +25,13 @@ namespace KNmRCoEnBD.Tests
             Iniciar();
         }
 
-        public void Iniciar()
+        public void Iniciar(int pDemoraMs = 0)
         {
             string lvarExe = Path.Combine(AppContext.BaseDirectory, "../../../../../stubs/KactusAppServer/bin/Debug/net48/KactusAppServer.exe");
             ManualResetEventSlim lvarEscuchando = new ManualResetEventSlim();
             lock (g_salida)
                 g_salida.Clear();
-            g_proceso = new Process { StartInfo = new ProcessStartInfo("mono", lvarExe + " " + Puerto) { RedirectStandardOutput = true } };
+            g_proceso = new Process { StartInfo = new ProcessStartInfo("mono", lvarExe + " " + Puerto + " " + pDemoraMs) { RedirectStandardOutput = true } };
             g_proceso.OutputDataReceived += (s, e) =>
             {
                 lock (g_salida)

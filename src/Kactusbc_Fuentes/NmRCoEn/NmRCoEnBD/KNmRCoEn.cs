@@ -67,17 +67,7 @@ namespace KNmRCoEnBD
             }
             catch (TimeoutException timeoutEx)
             {
-                InicializaServer();
-                lvarRet = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (lvarRet == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return lvarRet;
-                }
-
+                throw new COMException(timeoutEx.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -485,11 +475,7 @@ namespace KNmRCoEnBD
             }
             catch (TimeoutException te)
             {
-                InicializaServer();
-                object[] lvarParams = (object[])pDataIN;
-                int lvarIdx = com.EjecutarSQL(lvarParams, out lvarRec, out pStError);
-                pDataOUT = lvarRec;
-                return lvarIdx;
+                throw new COMException(te.GetType().FullName + "  " + Message);
             }
             catch (Exception eg)
             {
