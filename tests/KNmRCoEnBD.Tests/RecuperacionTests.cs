@@ -35,6 +35,7 @@ namespace KNmRCoEnBD.Tests
             lvarServidor.Iniciar();
             COMException lvarEx = Assert.Throws<COMException>(() => lvarServer.BuscarFechaServidor());
             Assert.Contains("El tiempo de inactividad ha sido superado", lvarEx.Message);
+            lvarServer.Dispose();
         }
 
         // The server takes 2 s for each call and the client waits 1 s: the write is done, but its answer comes late.
