@@ -12,13 +12,13 @@ namespace KactusDiscovery
         #region Metodos de Implementacion
 
         /// <summary>Abre un canal WCF net.tcp con sesion hacia el servidor de aplicaciones.</summary>
-        /// <param name="valueA">Host del servidor de aplicaciones.</param>
-        /// <param name="valueB">Puerto del servidor de aplicaciones.</param>
-        public ServiceWrapper(string valueA, string valueB)
+        /// <param name="pStServidor">Host del servidor de aplicaciones.</param>
+        /// <param name="pStPuerto">Puerto del servidor de aplicaciones.</param>
+        public ServiceWrapper(string pStServidor, string pStPuerto)
         {
             string lvarNombre = typeof(T).Name.StartsWith("I") ? typeof(T).Name.Substring(1) : typeof(T).Name;
             NetTcpBinding lvarBinding = new NetTcpBinding(SecurityMode.None);
-            EndpointAddress lvarDireccion = new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + lvarNombre);
+            EndpointAddress lvarDireccion = new EndpointAddress("net.tcp://" + pStServidor + ":" + pStPuerto + "/" + lvarNombre);
             g_channel = new ChannelFactory<T>(lvarBinding, lvarDireccion).CreateChannel();
         }
 

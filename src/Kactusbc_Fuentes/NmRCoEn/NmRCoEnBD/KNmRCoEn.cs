@@ -17,14 +17,14 @@ namespace KNmRCoEnBD
 
         #region Variables
         IKNmRCoEnWCF com;
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string g_MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         object g_data_in;
         object g_data_out;
         string g_Txterror;
 
-        string g_valueA;
-        string g_valueB;
+        string g_servidor;
+        string g_puerto;
 
 
 
@@ -67,7 +67,7 @@ namespace KNmRCoEnBD
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeoutEx.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -134,7 +134,7 @@ namespace KNmRCoEnBD
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeoutEx.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -160,7 +160,7 @@ namespace KNmRCoEnBD
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeoutEx.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -185,7 +185,7 @@ namespace KNmRCoEnBD
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeoutEx.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -210,7 +210,7 @@ namespace KNmRCoEnBD
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeoutEx.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -234,7 +234,7 @@ namespace KNmRCoEnBD
             }
             catch (TimeoutException timeoutEx)
             {
-                throw new COMException(timeoutEx.GetType().FullName + Message);
+                throw new COMException(timeoutEx.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception ex)
             {
@@ -282,7 +282,7 @@ namespace KNmRCoEnBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
@@ -305,11 +305,11 @@ namespace KNmRCoEnBD
             }
             catch (CommunicationException ce)
             {
-                throw new COMException(ce.GetType().FullName + Message);
+                throw new COMException(ce.GetType().FullName + g_MensajeInactividad);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + Message);
+                throw new COMException(te.GetType().FullName + g_MensajeInactividad);
             }
             catch (Exception eg)
             {
@@ -330,11 +330,11 @@ namespace KNmRCoEnBD
             }
             catch (CommunicationException ce)
             {
-                throw new COMException(ce.GetType().FullName + "  " + Message);
+                throw new COMException(ce.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (Exception eg)
             {
@@ -356,11 +356,11 @@ namespace KNmRCoEnBD
             }
             catch (CommunicationException ce)
             {
-                throw new COMException(ce.GetType().FullName + "  " + Message);
+                throw new COMException(ce.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (Exception eg)
             {
@@ -385,11 +385,11 @@ namespace KNmRCoEnBD
             }
             catch (CommunicationException ce)
             {
-                throw new COMException(ce.GetType().FullName + "  " + Message);
+                throw new COMException(ce.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (Exception eg)
             {
@@ -411,11 +411,11 @@ namespace KNmRCoEnBD
             }
             catch (CommunicationException ce)
             {
-                throw new COMException(ce.GetType().FullName + "  " + Message);
+                throw new COMException(ce.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (Exception eg)
             {
@@ -437,11 +437,11 @@ namespace KNmRCoEnBD
             }
             catch (CommunicationException ce)
             {
-                throw new COMException(ce.GetType().FullName + "  " + Message);
+                throw new COMException(ce.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (Exception eg)
             {
@@ -475,7 +475,7 @@ namespace KNmRCoEnBD
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (Exception eg)
             {
@@ -499,11 +499,11 @@ namespace KNmRCoEnBD
             }
             catch (CommunicationException ce)
             {
-                throw new COMException(ce.GetType().FullName + "  " + Message);
+                throw new COMException(ce.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (TimeoutException te)
             {
-                throw new COMException(te.GetType().FullName + "  " + Message);
+                throw new COMException(te.GetType().FullName + "  " + g_MensajeInactividad);
             }
             catch (Exception eg)
             {
@@ -514,11 +514,11 @@ namespace KNmRCoEnBD
 
         #region Metodos de Implementacion
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new ServiceWrapper<IKNmRCoEnWCF>(valueA, valueB).Channel;
+            g_servidor = pStServidor;
+            g_puerto = pStPuerto;
+            com = new ServiceWrapper<IKNmRCoEnWCF>(pStServidor, pStPuerto).Channel;
         }
 
             private void OnChannelFaulted(object sender, EventArgs e)

@@ -7,7 +7,7 @@ namespace KNmRCoEnBD
     [Guid("41C5E854-1043-4D01-89B1-1B41E5DADD8C")]
     public interface IAppServerProxy
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String pStServidor, String pStPuerto);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out string p_txtError);
         int Generic(Object pDataIN, out Object pDataOUT);
         DateTime BuscarFechaServidor();
