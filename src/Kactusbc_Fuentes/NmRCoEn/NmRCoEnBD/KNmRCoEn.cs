@@ -80,12 +80,12 @@ namespace KNmRCoEnBD
         {
             if (CommandText == null) CommandText = "";
             if (Params is DBNull) Params = "";
-            object[] lvarOwner = Params is object[] && !(Params is DBNull) ? (object[])Params : new object[] { Params };
+            object[] lvarParams = Params is object[] ? (object[])Params : new object[] { Params };
 
             object lvarRet;
             try
             {
-                lvarRet = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lvarOwner, ref OwnerData);
+                lvarRet = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lvarParams, ref OwnerData);
                 Params = "";
                 return lvarRet;
             }
@@ -96,14 +96,14 @@ namespace KNmRCoEnBD
             catch (CommunicationException Ex)
             {
                 InicializaServer();
-                lvarRet = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lvarOwner, ref OwnerData);
+                lvarRet = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lvarParams, ref OwnerData);
                 Params = "";
                 return lvarRet;
             }
             catch (TimeoutException timeoutEx)
             {
                 InicializaServer();
-                lvarRet = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lvarOwner, ref OwnerData);
+                lvarRet = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref lvarParams, ref OwnerData);
                 Params = "";
                 return lvarRet;
             }
