@@ -25,7 +25,7 @@ namespace KNmRCoEnBD
 
         string g_servidor;
         string g_puerto;
-
+        #endregion
 
 
         #region Appserver
@@ -241,8 +241,6 @@ namespace KNmRCoEnBD
                 throw new COMException(ex.GetType().FullName + ex.Message);
             }
         }
-
-        #endregion
 
         #endregion
 
@@ -521,9 +519,9 @@ namespace KNmRCoEnBD
             com = new ServiceWrapper<IKNmRCoEnWCF>(pStServidor, pStPuerto).Channel;
         }
 
-            private void OnChannelFaulted(object sender, EventArgs e)
-            {
-            }
+        private void OnChannelFaulted(object sender, EventArgs e)
+        {
+        }
 
         public void Dispose()
         {
