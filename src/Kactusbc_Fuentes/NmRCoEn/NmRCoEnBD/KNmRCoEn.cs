@@ -400,8 +400,7 @@ namespace KNmRCoEnBD
             try
             {
                 object[] lvarParams = (object[])pDataIN;
-                int lvarIdx = com.GenerarRMT(lvarParams);
-                return lvarIdx;
+                return com.GenerarRMT(lvarParams);
             }
             catch (FaultException fe)
             {
