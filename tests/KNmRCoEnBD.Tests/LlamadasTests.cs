@@ -5,11 +5,11 @@ using Xunit;
 
 namespace KNmRCoEnBD.Tests
 {
-    public class TrabajosTests : IClassFixture<ServidorKactus>
+    public class LlamadasTests : IClassFixture<ServidorKactus>
     {
         readonly ServidorKactus g_servidor;
 
-        public TrabajosTests(ServidorKactus pServidor)
+        public LlamadasTests(ServidorKactus pServidor)
         {
             g_servidor = pServidor;
         }
